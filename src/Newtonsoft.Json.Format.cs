@@ -143,9 +143,9 @@ namespace Newtonsoft.Json.Format
                             // Each embedded line was given one indent level past the host line.
                             // TrimStart then strips that indent from the first line only, because
                             // the first line sits after the opening quote or property name. Inner
-                            // quotes are escaped, but the embedded line breaks stay as real line
-                            // breaks.
-                            strInSt = "\"" + strInSt.TrimStart().Replace("\"", "\\\"") + "\"";
+                            // backslashes and quotes are escaped, but the embedded line breaks stay
+                            // as real line breaks.
+                            strInSt = "\"" + strInSt.TrimStart().Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
                         }
                         else
                         {
@@ -184,9 +184,10 @@ namespace Newtonsoft.Json.Format
 
             string quot = nameWithQuot ? "\"" : "";
             // The name is prepended to the value's first line, so a nested object's "{" stays on
-            // the name's line. With nameWithQuot false the name is written bare. The name is not
-            // escaped either way.
-            valueTmp[0] = string.Format("{0}{1}{0}: ", quot, jPro.Name) + valueTmp[0];
+            // the name's line. With nameWithQuot false the name is written bare. The name is
+            // escaped as in a JSON string either way.
+            string name = JsonConvert.ToString(jPro.Name);
+            valueTmp[0] = string.Format("{0}{1}{0}: ", quot, name.Substring(1, name.Length - 2)) + valueTmp[0];
             tmp.AddRange(valueTmp);
 
             return tmp;

@@ -107,17 +107,21 @@ namespace Newtonsoft.Json.Format.Tests
                 "\"a\"",
                 "]",
                 "}"), Sample.ToFormatJsonStr(0));
+
+            object names = new System.Collections.Generic.Dictionary<string, int> { ["a\"b\\c\n"] = 1 };
+            Assert.Equal(Lines("{", "    \"a\\\"b\\\\c\\n\": 1", "}"), names.ToFormatJsonStr());
+            Assert.Equal(Lines("{", "    a\\\"b\\\\c\\n: 1", "}"), names.ToFormatJsonStr(false));
         }
 
         [Fact]
         public void StringValues_NestOnlyJsonObjectsAndArrays()
         {
-            object obj = new { Obj = "{\"a\":\"b\"}", Arr = "[1]", Num = "123", Bad = "{oops" };
+            object obj = new { Obj = "{\"a\":\"b\\\\\"}", Arr = "[1]", Num = "123", Bad = "{oops" };
 
             Assert.Equal(Lines(
                 "{",
                 "    \"Obj\": \"{",
-                "        \\\"a\\\": \\\"b\\\"",
+                "        \\\"a\\\": \\\"b\\\\\\\\\\\"",
                 "    }\",",
                 "    \"Arr\": \"[",
                 "        1",
