@@ -30,9 +30,8 @@ namespace Newtonsoft.Json.Format
             // The whole object is converted to a token tree first, so serialization settings
             // default to JToken.FromObject's behaviour.
             JToken jTk = JToken.FromObject(obj);
-            int currentIndent = 0;
 
-            List<string> tmp = FormatJToken(jTk, currentIndent, indentCharLength, nameWithQuot);
+            List<string> tmp = FormatJToken(jTk, 0, indentCharLength, nameWithQuot);
 
             // Lines are joined with the platform newline, and no newline is added after the last
             // line.
@@ -176,8 +175,6 @@ namespace Newtonsoft.Json.Format
 
         private static List<string> FormatProp(JToken jTk, int indentCharLength, bool nameWithQuot)
         {
-            List<string> tmp = new List<string>();
-
             JProperty jPro = jTk as JProperty;
 
             List<string> valueTmp = FormatJToken(jPro.Value, 0, indentCharLength, nameWithQuot);
@@ -188,9 +185,8 @@ namespace Newtonsoft.Json.Format
             // escaped as in a JSON string either way.
             string name = JsonConvert.ToString(jPro.Name);
             valueTmp[0] = string.Format("{0}{1}{0}: ", quot, name.Substring(1, name.Length - 2)) + valueTmp[0];
-            tmp.AddRange(valueTmp);
 
-            return tmp;
+            return valueTmp;
         }
 
         private static List<string> FormatArr(JToken jTk, int indentCharLength, bool nameWithQuot)
