@@ -86,7 +86,7 @@ namespace Newtonsoft.Json.Format
             textWriter.Write(jsonStr);
         }
 
-        #region Help Funtions
+        #region Help Functions
 
         private static List<string> FormatJToken(JToken jTk, int currentIndent, int indentCharLength, bool nameWithQuot)
         {
